@@ -1,3 +1,4 @@
+[assembly: Xamarin.Forms.ExportRenderer(typeof(AlnoTo.CustomControls.ExtendedProgressBar), typeof(AlnoTo.Droid.Renderes.ExtendedProgressBarRenderer))]
 namespace AlnoTo.Droid.Renderes
 {
     using System;

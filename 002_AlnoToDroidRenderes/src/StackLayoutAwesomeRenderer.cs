@@ -1,3 +1,4 @@
+[assembly: Xamarin.Forms.ExportRenderer(typeof(AlnoTo.CustonRenders.StackLayoutAwesome), typeof(AlnoTo.Droid.Renderes.StackLayoutAwesomeRenderer))]
 namespace AlnoTo.Droid.Renderes
 {
     using Android.Views;

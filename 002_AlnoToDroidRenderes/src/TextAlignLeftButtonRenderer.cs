@@ -1,3 +1,4 @@
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.Button), typeof(AlnoTo.Droid.Renderes.TextAlignLeftButtonRenderer))]
 namespace AlnoTo.Droid.Renderes
 {
     using Android.Graphics;

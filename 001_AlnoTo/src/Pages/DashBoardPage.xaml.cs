@@ -3,17 +3,11 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
-using ServiceApp;
 using AlnoTo.ViewModel;
 using FFImageLoading.Forms;
 using FFImageLoading;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
-using System.Global;
-using AlnoTo.Image_Services;
-using FFImageLoading.Transformations;
 using AlnoTo.CustomControls;
-using Lottie.Forms;
-using Syncfusion.Data.Extensions;
 
 namespace AlnoTo.Pages
 {

@@ -147,6 +147,34 @@ namespace AlnoTo.Pages
                     break;
             }
         }
+
+        /// <summary>
+        /// Horizontal distance of the pan in progress.
+        /// </summary>
+        private float panTotalX;
+
+        private void HandleTouchStart()
+        {
+            panTotalX = 0;
+        }
+
+        private void HandleTouch(float totalX)
+        {
+            panTotalX = totalX;
+        }
+
+        /// <summary>
+        /// A pan to the left shows the next day ("Right"), a pan to the right the previous one
+        /// ("Left").
+        /// </summary>
+        private void HandleTouchEnd()
+        {
+            if (panTotalX == 0)
+                return;
+            var subjectsViewModel = MainViewModel.GetInstance().SubjectsViewModel;
+            subjectsViewModel.SwapeDirection = panTotalX < 0 ? "Right" : "Left";
+            subjectsViewModel.OnManagedGestureSwape.Execute(null);
+        }
         #endregion
 
 

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using AlnoTo.Helpers;
 using AlnoTo.Model;
 using AlnoTo.Services;
-using AlnoTo.StringResources.Languages;
 using Newtonsoft.Json;
 using Plugin.Connectivity;
 using Rg.Plugins.Popup.Services;

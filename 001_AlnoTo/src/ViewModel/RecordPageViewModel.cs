@@ -8,7 +8,6 @@ using Acr.UserDialogs;
 using Akavache;
 using AlnoTo.Model;
 using AlnoTo.Services;
-using AlnoTo.Views;
 using Plugin.Connectivity;
 using Xamarin.Forms;
 
@@ -194,7 +193,7 @@ namespace AlnoTo.ViewModel
                 string chossenProgram = await LoandProgramsStudent();
 
                 //Consumo del API de la currencula( pensum)que estudia
-                Response recordResponse = await apiServices.Get<ObservableCollection<RecordModel>>($"api/Student/GetPensum?studentId={AppCommonData.StudenIdLoggin}&programCode={chossenProgram}", "Bearer ", "SI ES TRICK", AppCommonData.TokenUserLoggin);
+                Response recordResponse = await apiServices.Get<ObservableCollection<RecordModel>>($"api/Student/GetPensum?studentId={AppCommonData.StudenIdLoggin}&programCode={chossenProgram}", "Bearer ", AppCommonData.TokenUserLoggin);
                 if (recordResponse.IsSuccess == true)
                 {
                     ObservableCollection<RecordModel> Collection_cachemodelo_complete_Careers = (ObservableCollection<RecordModel>)recordResponse.Result;

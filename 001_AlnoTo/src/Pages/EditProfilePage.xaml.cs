@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace AlnoTo.Pages
+{
+    public partial class EditProfilePage : ContentPage
+    {
+        public EditProfilePage()
+        {
+            InitializeComponent();
+        }
+    }
+}

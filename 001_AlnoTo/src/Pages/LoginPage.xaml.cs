@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace AlnoTo.Pages
+{
+    public partial class LoginPage : ContentPage
+    {
+        public LoginPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace AlnoTo.Pages
+{
+    public partial class ReportPage : ContentPage
+    {
+        public ReportPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

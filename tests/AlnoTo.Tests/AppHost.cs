@@ -1,0 +1,113 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reactive.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Akavache;
+using AlnoTo.Api;
+using AlnoTo.Droid;
+using AlnoTo.Services;
+using Microsoft.AspNetCore.Builder;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace AlnoTo.Tests
+{
+    /// <summary>
+    /// The API stand-in on a free loopback port, a private cache folder, and the app started the
+    /// way the launcher starts it. Alerts are recorded as "title: message".
+    /// </summary>
+    public sealed class AppHost : IDisposable
+    {
+        public const string Student = "20190001", Password = "clave123";
+        public const string OtherStudent = "20180002", OtherPassword = "segura456";
+
+        readonly WebApplication api;
+        readonly string cacheFolder = Path.Combine(Path.GetTempPath(), "alnoto-tests", Guid.NewGuid().ToString("N"));
+        public readonly ConcurrentQueue<string> Alerts = new ConcurrentQueue<string>();
+
+        public AppHost(string cache = null)
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            ApiUrl = $"http://127.0.0.1:{port}/";
+            api = ApiServer.Build(new[] { "--urls", ApiUrl });
+            api.StartAsync().GetAwaiter().GetResult();
+            ApiServices.UrlBase = ApiUrl;
+            BlobCache.StorageFolder = cache ?? cacheFolder;
+            while (PopupNavigation.Instance.PopupStack.Count > 0)
+                PopupNavigation.Instance.PopAsync().Wait();
+        }
+
+        public string ApiUrl { get; }
+        public string CacheFolder => BlobCache.StorageFolder;
+
+        /// <summary>Starts the app as Android does: MainActivity.OnCreate.</summary>
+        public void Start()
+        {
+            new MainActivity().PerformCreate(null);
+            MessagingCenter.Unsubscribe<Page, AlertArguments>(typeof(AppHost), Page.AlertSignalName);
+            MessagingCenter.Subscribe<Page, AlertArguments>(typeof(AppHost), Page.AlertSignalName, (page, args) => Alerts.Enqueue($"{args.Title}: {args.Message}"));
+        }
+
+        public static Page Top => PopupNavigation.Instance.PopupStack.LastOrDefault() ?? Forms.TopPage(Application.Current);
+
+        public static T WaitFor<T>(Func<T> value, Func<T, bool> done, string what, int seconds = 10)
+        {
+            var until = DateTime.UtcNow.AddSeconds(seconds);
+            while (true)
+            {
+                T current = default;
+                try
+                {
+                    current = value();
+                    if (done(current))
+                        return current;
+                }
+                catch (Exception) when (DateTime.UtcNow < until)
+                {
+                }
+                if (DateTime.UtcNow > until)
+                    throw new TimeoutException($"waited for {what}; last: {current}");
+                Thread.Sleep(25);
+            }
+        }
+
+        public static T WaitForPage<T>() where T : Page => (T)WaitFor(() => Top, p => p is T, typeof(T).Name);
+
+        public string WaitForAlert(string text)
+            => WaitFor(() => Alerts.FirstOrDefault(a => a.Contains(text)), a => a != null, "alert " + text);
+
+        public static void Tap(Button button) => ((IButtonController)button).SendClicked();
+
+        public static T Find<T>(Element page, string name) where T : Element => page.FindByName<T>(name);
+
+        /// <summary>Signs in through the login page as a user does and waits for the dashboard.</summary>
+        public Pages.DashBoardPage SignIn(string id = Student, string password = Password)
+        {
+            var login = WaitForPage<Pages.LoginPage>();
+            Find<Entry>(login, "EntryIdStudent").Text = id;
+            Find<Entry>(login, "EntryPasswordStudent").Text = password;
+            Tap(Find<Button>(login, "ButtonLogin"));
+            var dashboard = WaitForPage<Pages.DashBoardPage>();
+            WaitFor(() => BlobCache.Secure.GetAllKeys().Wait().Count(), n => n == 2, "login saved");
+            return dashboard;
+        }
+
+        public void Dispose()
+        {
+            api.StopAsync().GetAwaiter().GetResult();
+            api.DisposeAsync().AsTask().GetAwaiter().GetResult();
+        }
+    }
+}
