@@ -8,6 +8,86 @@ namespace Android.OS
     public class Bundle
     {
     }
+
+    /// <summary>
+    /// The main thread's message loop: work posted to it runs one item at a time on that thread,
+    /// and awaits made there come back to it, as on a device.
+    /// </summary>
+    public sealed class Looper
+    {
+        static readonly Lazy<Looper> mainLooper = new Lazy<Looper>(() => new Looper());
+        readonly System.Collections.Concurrent.BlockingCollection<Action> queue = new System.Collections.Concurrent.BlockingCollection<Action>();
+        readonly System.Threading.Thread thread;
+
+        Looper()
+        {
+            thread = new System.Threading.Thread(Loop) { IsBackground = true, Name = "main" };
+            thread.Start();
+        }
+
+        public static Looper MainLooper => mainLooper.Value;
+
+        public bool IsCurrentThread => System.Threading.Thread.CurrentThread == thread;
+
+        public void Post(Action action) => queue.Add(action);
+
+        void Loop()
+        {
+            System.Threading.SynchronizationContext.SetSynchronizationContext(new LooperContext(this));
+            foreach (var action in queue.GetConsumingEnumerable())
+            {
+                try
+                {
+                    action();
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine($"[main thread] {ex}");
+                }
+            }
+        }
+
+        class LooperContext : System.Threading.SynchronizationContext
+        {
+            readonly Looper looper;
+
+            public LooperContext(Looper looper) => this.looper = looper;
+
+            public override void Post(System.Threading.SendOrPostCallback d, object state) => looper.Post(() => d(state));
+
+            public override void Send(System.Threading.SendOrPostCallback d, object state)
+            {
+                if (looper.IsCurrentThread)
+                    d(state);
+                else
+                    looper.Run(() => d(state));
+            }
+        }
+
+        /// <summary>Runs the action on this loop and waits for it.</summary>
+        public void Run(Action action)
+        {
+            if (IsCurrentThread)
+            {
+                action();
+                return;
+            }
+            var done = new System.Threading.Tasks.TaskCompletionSource<bool>();
+            Post(() =>
+            {
+                try
+                {
+                    action();
+                    done.SetResult(true);
+                }
+                catch (Exception ex)
+                {
+                    done.SetException(ex);
+                }
+            });
+            done.Task.GetAwaiter().GetResult();
+        }
+    }
 }
 
 namespace Android.Content
@@ -28,8 +108,8 @@ namespace Android.App
 
     public class Activity : Android.Content.Context
     {
-        /// <summary>What the system calls when it starts the activity.</summary>
-        public void PerformCreate(Android.OS.Bundle savedInstanceState) => OnCreate(savedInstanceState);
+        /// <summary>What the system calls, on the main thread, when it starts the activity.</summary>
+        public void PerformCreate(Android.OS.Bundle savedInstanceState) => Android.OS.Looper.MainLooper.Run(() => OnCreate(savedInstanceState));
 
         protected virtual void OnCreate(Android.OS.Bundle savedInstanceState)
         {

@@ -1,5 +1,5 @@
-// Stand-in for Xamarin.Forms' Android platform start: headless platform services (the caller's
-// thread is the main thread, a timer drives animations), the registrar filled from the export
+// Stand-in for Xamarin.Forms' Android platform start: headless platform services (the main
+// thread is the main looper's, a timer drives animations), the registrar filled from the export
 // attributes, shown pages made platform-enabled and given their renderers, and alerts written to
 // stdout and answered with their accept button.
 using System;
@@ -137,7 +137,7 @@ namespace Xamarin.Forms
         {
             Timer timer;
 
-            protected override void EnableTimer() => timer = new Timer(_ => SendSignals(), null, 0, 16);
+            protected override void EnableTimer() => timer = new Timer(_ => Device.BeginInvokeOnMainThread(() => SendSignals()), null, 0, 16);
 
             protected override void DisableTimer()
             {
@@ -150,11 +150,11 @@ namespace Xamarin.Forms
         {
             static readonly HttpClient client = new HttpClient();
 
-            public bool IsInvokeRequired => false;
+            public bool IsInvokeRequired => !global::Android.OS.Looper.MainLooper.IsCurrentThread;
             public OSAppTheme RequestedTheme => OSAppTheme.Light;
             public string RuntimePlatform => Device.Android;
 
-            public void BeginInvokeOnMainThread(Action action) => action();
+            public void BeginInvokeOnMainThread(Action action) => global::Android.OS.Looper.MainLooper.Post(action);
             public Ticker CreateTicker() => new HeadlessTicker();
             public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
             public string GetHash(string input) => GetMD5Hash(input);
@@ -189,11 +189,11 @@ namespace Xamarin.Forms
             public void StartTimer(TimeSpan interval, Func<bool> callback)
             {
                 Timer timer = null;
-                timer = new Timer(_ =>
+                timer = new Timer(_ => BeginInvokeOnMainThread(() =>
                 {
                     if (!callback())
                         timer.Dispose();
-                }, null, interval, interval);
+                }), null, interval, interval);
             }
         }
     }

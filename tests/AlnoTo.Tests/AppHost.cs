@@ -88,7 +88,14 @@ namespace AlnoTo.Tests
         public string WaitForAlert(string text)
             => WaitFor(() => Alerts.FirstOrDefault(a => a.Contains(text)), a => a != null, "alert " + text);
 
-        public static void Tap(Button button) => ((IButtonController)button).SendClicked();
+        /// <summary>Runs the action on the app's main thread, as a user's touch does.</summary>
+        public static void Ui(Action action) => Android.OS.Looper.MainLooper.Run(action);
+
+        public static void Tap(Button button) => Ui(() => ((IButtonController)button).SendClicked());
+
+        public static void Tap(View view) => Ui(() => view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view));
+
+        public static void Type(Element page, string entry, string text) => Ui(() => Find<InputView>(page, entry).Text = text);
 
         public static T Find<T>(Element page, string name) where T : Element => page.FindByName<T>(name);
 
@@ -96,8 +103,8 @@ namespace AlnoTo.Tests
         public Pages.DashBoardPage SignIn(string id = Student, string password = Password)
         {
             var login = WaitForPage<Pages.LoginPage>();
-            Find<Entry>(login, "EntryIdStudent").Text = id;
-            Find<Entry>(login, "EntryPasswordStudent").Text = password;
+            Type(login, "EntryIdStudent", id);
+            Type(login, "EntryPasswordStudent", password);
             Tap(Find<Button>(login, "ButtonLogin"));
             var dashboard = WaitForPage<Pages.DashBoardPage>();
             WaitFor(() => BlobCache.Secure.GetAllKeys().Wait().Count(), n => n == 2, "login saved");

@@ -50,8 +50,8 @@ namespace AlnoTo.Tests
             using var host = new AppHost();
             host.Start();
             var login = AppHost.WaitForPage<LoginPage>();
-            AppHost.Find<Entry>(login, "EntryIdStudent").Text = id;
-            AppHost.Find<Entry>(login, "EntryPasswordStudent").Text = password;
+            AppHost.Type(login, "EntryIdStudent", id);
+            AppHost.Type(login, "EntryPasswordStudent", password);
             AppHost.Tap(AppHost.Find<Button>(login, "ButtonLogin"));
 
             host.WaitForAlert(message);

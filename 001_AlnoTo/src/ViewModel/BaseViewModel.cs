@@ -1,6 +1,9 @@
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Windows.Input;
+using Xamarin.Forms;
 
 namespace AlnoTo.ViewModel
 {
@@ -13,10 +16,20 @@ namespace AlnoTo.ViewModel
 
         public event PropertyChangedEventHandler PropertyChanged;
 
+        /// <summary>
+        /// The commands' CanExecute reads IsBusy, so each change asks them to check again.
+        /// </summary>
         public bool IsBusy
         {
             get { return isBusy; }
-            set { SetProperty(ref isBusy, value); }
+            set
+            {
+                if (SetProperty(ref isBusy, value))
+                {
+                    foreach (var command in GetType().GetProperties().Where(p => typeof(ICommand).IsAssignableFrom(p.PropertyType)))
+                        (command.GetValue(this) as Command)?.ChangeCanExecute();
+                }
+            }
         }
 
         protected bool SetProperty<T>(ref T backingStore, T value, [CallerMemberName] string propertyName = "")
