@@ -178,12 +178,12 @@ namespace Xamarin.Forms
                 }
             }
 
-            /// <summary>A text line's size: eight units a character, forty high.</summary>
+            /// <summary>A text line's size: eight units a character, twenty high.</summary>
             public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint)
             {
                 var text = (view as Label)?.Text ?? (view as Button)?.Text ?? (view as Entry)?.Text;
                 var width = Math.Min(widthConstraint, Math.Max(40, (text?.Length ?? 5) * 8));
-                return new SizeRequest(new Size(width, Math.Min(heightConstraint, 40)));
+                return new SizeRequest(new Size(width, Math.Min(heightConstraint, 20)));
             }
 
             public void StartTimer(TimeSpan interval, Func<bool> callback)

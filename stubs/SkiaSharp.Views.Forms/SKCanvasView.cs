@@ -20,6 +20,9 @@ namespace SkiaSharp.Views.Forms
 
     public class SKCanvasView : View
     {
+        /// <summary>A view draws itself whenever its size changes.</summary>
+        public SKCanvasView() => SizeChanged += (sender, e) => InvalidateSurface();
+
         public event EventHandler<SKPaintSurfaceEventArgs> PaintSurface;
 
         public void InvalidateSurface()

@@ -91,7 +91,12 @@ namespace AlnoTo.Tests
         /// <summary>Runs the action on the app's main thread, as a user's touch does.</summary>
         public static void Ui(Action action) => Android.OS.Looper.MainLooper.Run(action);
 
-        public static void Tap(Button button) => Ui(() => ((IButtonController)button).SendClicked());
+        /// <summary>Taps the button once it is enabled, as a user waits for it to be.</summary>
+        public static void Tap(Button button)
+        {
+            WaitFor(() => button.IsEnabled, enabled => enabled, button.Text + " enabled");
+            Ui(() => ((IButtonController)button).SendClicked());
+        }
 
         public static void Tap(View view) => Ui(() => view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view));
 
