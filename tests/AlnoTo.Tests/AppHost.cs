@@ -36,6 +36,9 @@ namespace AlnoTo.Tests
 
         public AppHost(string cache = null)
         {
+            // view models of earlier runs still subscribed to messages are let go
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             var port = ((IPEndPoint)listener.LocalEndpoint).Port;
@@ -103,6 +106,27 @@ namespace AlnoTo.Tests
         public static void Type(Element page, string entry, string text) => Ui(() => Find<InputView>(page, entry).Text = text);
 
         public static T Find<T>(Element page, string name) where T : Element => page.FindByName<T>(name);
+
+        /// <summary>The cell the list shows for its row, as the list makes it on screen.</summary>
+        public static T CellView<T>(ListView list, int row) where T : View
+        {
+            var cell = (ViewCell)((ITemplatedItemsView<Cell>)list).TemplatedItems[row];
+            return Descendants(cell.View).OfType<T>().First();
+        }
+
+        static System.Collections.Generic.IEnumerable<Element> Descendants(Element element)
+            => new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Descendants));
+
+        /// <summary>Opens an entry of the menu, as a user signed in does from the dashboard.</summary>
+        public Page OpenFromMenu(int entry, string id = Student, string password = Password)
+        {
+            Start();
+            SignIn(id, password);
+            Ui(() => Application.Current.MainPage.Navigation.PopAsync());
+            var list = Find<ListView>(WaitForPage<Pages.HomePage>(), "ListViewHome");
+            WaitFor(() => { Ui(() => list.NotifyRowTapped(entry, cell: null)); return true; }, done => done, "menu entry " + entry);
+            return WaitFor(() => Top, p => !(p is Pages.HomePage), "page of menu entry " + entry);
+        }
 
         /// <summary>Signs in through the login page as a user does and waits for the dashboard.</summary>
         public Pages.DashBoardPage SignIn(string id = Student, string password = Password)
