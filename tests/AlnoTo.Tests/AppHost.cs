@@ -30,7 +30,7 @@ namespace AlnoTo.Tests
         public const string Student = "20190001", Password = "clave123";
         public const string OtherStudent = "20180002", OtherPassword = "segura456";
 
-        readonly WebApplication api;
+        WebApplication api;
         readonly string cacheFolder = Path.Combine(Path.GetTempPath(), "alnoto-tests", Guid.NewGuid().ToString("N"));
         public readonly ConcurrentQueue<string> Alerts = new ConcurrentQueue<string>();
 
@@ -53,6 +53,14 @@ namespace AlnoTo.Tests
         }
 
         public string ApiUrl { get; }
+
+        /// <summary>The server starts again on its address: the tokens it gave are gone.</summary>
+        public void RestartApi()
+        {
+            api.StopAsync().GetAwaiter().GetResult();
+            api = ApiServer.Build(new[] { "--urls", ApiUrl });
+            api.StartAsync().GetAwaiter().GetResult();
+        }
         public string CacheFolder => BlobCache.StorageFolder;
 
         /// <summary>Starts the app as Android does: MainActivity.OnCreate.</summary>
