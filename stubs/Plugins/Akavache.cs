@@ -1,10 +1,12 @@
 // Stand-in for the Akavache package (not served here): a key-value store with absolute expiry,
 // persisted as one JSON file per cache under BlobCache.StorageFolder. Only the members the app calls.
+// Each call does its work at once and delivers its result later, on the task pool.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reactive;
+using System.Reactive.Concurrency;
 using System.Reactive.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -105,7 +107,7 @@ namespace Akavache
         public IObservable<IEnumerable<string>> GetAllKeys()
         {
             lock (gate)
-                return Observable.Return<IEnumerable<string>>(entries.Where(e => Alive(e.Value)).Select(e => e.Key).ToList());
+                return Observable.Return<IEnumerable<string>>(entries.Where(e => Alive(e.Value)).Select(e => e.Key).ToList(), TaskPoolScheduler.Default);
         }
 
         public IObservable<Unit> Invalidate(string key)
@@ -115,7 +117,7 @@ namespace Akavache
                 if (entries.Remove(key))
                     Save();
             }
-            return Observable.Return(Unit.Default);
+            return Observable.Return(Unit.Default, TaskPoolScheduler.Default);
         }
 
         public IObservable<Unit> Vacuum()
@@ -126,7 +128,7 @@ namespace Akavache
                     entries.Remove(key);
                 Save();
             }
-            return Observable.Return(Unit.Default);
+            return Observable.Return(Unit.Default, TaskPoolScheduler.Default);
         }
     }
 
@@ -135,18 +137,18 @@ namespace Akavache
         public static IObservable<Unit> InsertObject<T>(this IBlobCache blobCache, string key, T value, DateTimeOffset? absoluteExpiration = null)
         {
             ((JsonBlobCache)blobCache).Insert(key, value, absoluteExpiration);
-            return Observable.Return(Unit.Default);
+            return Observable.Return(Unit.Default, TaskPoolScheduler.Default);
         }
 
         public static IObservable<T> GetObject<T>(this IBlobCache blobCache, string key)
         {
             try
             {
-                return Observable.Return(((JsonBlobCache)blobCache).Get<T>(key));
+                return Observable.Return(((JsonBlobCache)blobCache).Get<T>(key), TaskPoolScheduler.Default);
             }
             catch (KeyNotFoundException ex)
             {
-                return Observable.Throw<T>(ex);
+                return Observable.Throw<T>(ex, TaskPoolScheduler.Default);
             }
         }
 

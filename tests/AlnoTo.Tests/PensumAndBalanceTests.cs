@@ -24,7 +24,7 @@ namespace AlnoTo.Tests
         {
             var tap = AppHost.Find<Grid>(page, "GridRecord").Children.Single(c => Grid.GetRow(c) == 1 && Grid.GetColumn(c) == column);
             AppHost.Tap((View)tap);
-            AppHost.WaitFor(() => vm.StepperSelectText, t => t == expected, expected);
+            AppHost.WaitFor(() => vm.StepperSelectText, t => t == expected && !vm.IsRunningActivityRecordIndicator, expected);
         }
 
         /// <summary>A finger flinging across the record list, from one x to another.</summary>
