@@ -95,7 +95,7 @@ namespace AlnoTo.Tests
         }
 
         [Fact]
-        public void DashboardDataIsCachedForFifteenMinutesAndRefreshReadsTheCache()
+        public async System.Threading.Tasks.Task DashboardDataIsCachedForFifteenMinutesAndRefreshReadsTheCache()
         {
             using var host = new AppHost();
             host.Start();
@@ -106,13 +106,13 @@ namespace AlnoTo.Tests
             Assert.InRange((expires - System.DateTimeOffset.Now).TotalMinutes, 14, 15);
 
             var api = new ApiServices();
-            api.Post<Model.ProfileEditResponseModel>(new Model.ProfileEditModel { StudentName = "María F. Pérez", StudentPhone = "809", StudentEmail = "m@u.edu" },
-                "api/Student/EditProfile?studentId=" + AppHost.Student, "Bearer ", AppCommonData.TokenUserLoggin).Wait();
+            await api.Post<Model.ProfileEditResponseModel>(new Model.ProfileEditModel { StudentName = "María F. Pérez", StudentPhone = "809", StudentEmail = "m@u.edu" },
+                "api/Student/EditProfile?studentId=" + AppHost.Student, "Bearer ", AppCommonData.TokenUserLoggin);
             AppHost.Tap(AppHost.Find<Button>(dashboard, "ButtonRefresh"));
             System.Threading.Thread.Sleep(300);
             Assert.Equal("María Fernanda Pérez Gómez", Text(dashboard, "LabelName"));
 
-            BlobCache.LocalMachine.Invalidate("GetDetailDashboardData").Wait();
+            await BlobCache.LocalMachine.Invalidate("GetDetailDashboardData");
             AppHost.Tap(AppHost.Find<Button>(dashboard, "ButtonRefresh"));
             WaitText(dashboard, "LabelName", "María F. Pérez");
         }

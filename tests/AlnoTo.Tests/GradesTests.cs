@@ -100,13 +100,13 @@ namespace AlnoTo.Tests
         }
 
         [Fact]
-        public void CancellingAnUnknownReviewEndsTheSession()
+        public async System.Threading.Tasks.Task CancellingAnUnknownReviewEndsTheSession()
         {
             using var host = new AppHost();
             OpenGrades(host);
             var vm = new QualificationReviewStatusPageViewModel();
 
-            Assert.False(vm.CancelRevision("999").Result);
+            Assert.False(await vm.CancelRevision("999"));
             host.WaitForAlert(AppCommonData.MessageTokenExpire);
             AppHost.WaitForPage<LoginPage>();
         }
