@@ -76,6 +76,10 @@ namespace AlnoTo.Tests
             Request(popup, 0, "");
             host.WaitForAlert("Todos los datos son obligatorios.");
             Assert.Contains(popup, PopupNavigation.Instance.PopupStack);
+            host.Alerts.Clear();
+            Request(popup, -1, "Pido revisión del examen.");
+            host.WaitForAlert("Todos los datos son obligatorios.");
+            Assert.Contains(popup, PopupNavigation.Instance.PopupStack);
             AppHost.Tap(AppHost.Find<Button>(popup, "ButtonCancel"));
 
             popup = AskForReview(vm, 2);

@@ -63,8 +63,8 @@ namespace AlnoTo.ViewModel
         {
             get
             {
-                // CanExecute reads IsBusy, but ChangeCanExecute is never called here, so the
-                // button does not refresh its enabled state by itself.
+                // CanExecute reads IsBusy; BaseViewModel asks the command to check again each
+                // time IsBusy changes, so the button follows it.
                 return goToRegisterStudentCommand ?? (goToRegisterStudentCommand = new Command(async () => await ExucuteGoToRegisterStudentCommand(), () => !IsBusy));
             }
         }
