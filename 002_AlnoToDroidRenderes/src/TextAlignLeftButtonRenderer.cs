@@ -1,3 +1,4 @@
+// The app has no Button subclass for this renderer, so it serves every Button.
 [assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.Button), typeof(AlnoTo.Droid.Renderes.TextAlignLeftButtonRenderer))]
 namespace AlnoTo.Droid.Renderes
 {
