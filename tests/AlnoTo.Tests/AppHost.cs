@@ -115,6 +115,10 @@ namespace AlnoTo.Tests
 
         public static T Find<T>(Element page, string name) where T : Element => page.FindByName<T>(name);
 
+        /// <summary>Taps a row of the list once the list shows it.</summary>
+        public static void TapRow(ListView list, int row)
+            => WaitFor(() => { Ui(() => list.NotifyRowTapped(row, cell: null)); return true; }, done => done, "row " + row);
+
         /// <summary>The cell the list shows for its row, as the list makes it on screen.</summary>
         public static T CellView<T>(ListView list, int row) where T : View
         {
@@ -132,7 +136,7 @@ namespace AlnoTo.Tests
             SignIn(id, password);
             Ui(() => Application.Current.MainPage.Navigation.PopAsync());
             var list = Find<ListView>(WaitForPage<Pages.HomePage>(), "ListViewHome");
-            WaitFor(() => { Ui(() => list.NotifyRowTapped(entry, cell: null)); return true; }, done => done, "menu entry " + entry);
+            TapRow(list, entry);
             return WaitFor(() => Top, p => !(p is Pages.HomePage), "page of menu entry " + entry);
         }
 

@@ -29,7 +29,7 @@ namespace AlnoTo.Tests
             var (page, vm) = OpenNotifications(host);
             AppHost.WaitFor(() => Subjects(vm), s => s.SequenceEqual(new[] { "Inscripción abierta:True", "Pago pendiente:False", "Calificaciones publicadas:False" }), "read first");
 
-            AppHost.Ui(() => AppHost.Find<ListView>(page, "ListViewNotifications").NotifyRowTapped(1, cell: null));
+            AppHost.TapRow(AppHost.Find<ListView>(page, "ListViewNotifications"), 1);
             var detail = AppHost.WaitForPage<NotificationDetailPage>();
             AppHost.WaitFor(() => AppHost.Find<Label>(detail, "LabelTitle").Text, t => t == "Pago pendiente", "subject");
             Assert.Equal("Recuerde saldar su balance antes del viernes.", AppHost.Find<Label>(detail, "LabelContent").Text);

@@ -49,7 +49,7 @@ namespace AlnoTo.Tests
             {
                 var menu = AppHost.WaitForPage<HomePage>();
                 var list = AppHost.Find<ListView>(menu, "ListViewHome");
-                AppHost.WaitFor(() => { AppHost.Ui(() => list.NotifyRowTapped(i, cell: null)); return true; }, done => done, "menu entry " + i);
+                AppHost.TapRow(list, i);
 
                 var page = AppHost.WaitFor(() => AppHost.Top, p => p.GetType() == expected[i].Page, expected[i].Title);
                 var toolbar = (CustonToolBar)NavigationPage.GetTitleView(page);
@@ -58,7 +58,7 @@ namespace AlnoTo.Tests
             }
 
             var last = AppHost.WaitForPage<HomePage>();
-            AppHost.Ui(() => AppHost.Find<ListView>(last, "ListViewHome").NotifyRowTapped(7, cell: null));
+            AppHost.TapRow(AppHost.Find<ListView>(last, "ListViewHome"), 7);
             AppHost.WaitForPage<LoginPage>();
         }
 
