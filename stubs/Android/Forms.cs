@@ -96,17 +96,19 @@ namespace Xamarin.Forms
             }
         }
 
-        /// <summary>Makes the element and all under it platform-enabled, each with its renderer.</summary>
+        /// <summary>
+        /// Makes the element and all under it platform-enabled, each with its renderer. An element
+        /// already enabled was attached with what is under it; what is added later comes on its own.
+        /// </summary>
         static void Attach(Element element)
         {
-            if (element is NavigationPage navigationPage)
+            if (element is VisualElement visualElement)
             {
-                navigationPage.PropertyChanged -= NavigationPagePropertyChanged;
-                navigationPage.PropertyChanged += NavigationPagePropertyChanged;
-            }
-            if (element is VisualElement visualElement && !visualElement.IsPlatformEnabled)
-            {
+                if (visualElement.IsPlatformEnabled)
+                    return;
                 visualElement.IsPlatformEnabled = true;
+                if (element is NavigationPage navigationPage)
+                    navigationPage.PropertyChanged += NavigationPagePropertyChanged;
                 if (Platform.Android.Platform.GetRenderer(visualElement) == null)
                     Platform.Android.Platform.CreateRendererWithContext(visualElement, context);
             }
