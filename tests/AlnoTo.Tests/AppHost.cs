@@ -81,7 +81,8 @@ namespace AlnoTo.Tests
                 T current = default;
                 try
                 {
-                    current = value();
+                    // read on the main thread, between two pieces of its work, as a screen shows it
+                    Ui(() => current = value());
                     if (done(current))
                         return current;
                 }
