@@ -19,8 +19,7 @@ new MainActivity().PerformCreate(null);
 string shown = null;
 using var timer = new Timer(_ =>
 {
-    Page page = PopupNavigation.Instance.PopupStack.LastOrDefault() ?? Forms.TopPage(Application.Current);
-    var name = page?.GetType().Name;
+    var name = TopPage()?.GetType().Name;
     if (name != shown)
     {
         shown = name;
@@ -47,7 +46,7 @@ Thread.Sleep(200);
 
 static void Touch(string[] words)
 {
-    Page page = PopupNavigation.Instance.PopupStack.LastOrDefault() ?? Forms.TopPage(Application.Current);
+    var page = TopPage();
     var element = words.Length > 1 ? page.FindByName<Element>(words[1]) : null;
     switch (words[0])
     {
@@ -70,6 +69,9 @@ static void Touch(string[] words)
             break;
     }
 }
+
+/// <summary>The page the user sees: the last popup, else the page on top.</summary>
+static Page TopPage() => PopupNavigation.Instance.PopupStack.LastOrDefault() ?? Forms.TopPage(Application.Current);
 
 static System.Collections.Generic.IEnumerable<Label> Labels(Element element)
     => (element is Label label ? new[] { label } : Enumerable.Empty<Label>())
