@@ -40,9 +40,10 @@ namespace Akavache
     {
         static JsonBlobCache localMachine, secure;
 
-        /// <summary>The folder the caches live in; tests point it at a private folder.</summary>
-        public static string StorageFolder { get; set; } = Path.Combine(
-            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "AlnoTo", "BlobCache");
+        /// <summary>The folder the caches live in, under the user's local app data (created when
+        /// missing, never the working directory); tests point it at a private folder.</summary>
+        public static string StorageFolder { get; set; } = Path.Combine(Environment.GetFolderPath(
+            Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "AlnoTo", "BlobCache");
 
         public static IBlobCache LocalMachine => Open(ref localMachine, "localmachine.json");
         public static ISecureBlobCache Secure => Open(ref secure, "secure.json");
