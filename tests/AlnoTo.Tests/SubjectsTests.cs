@@ -28,6 +28,7 @@ namespace AlnoTo.Tests
                 AppHost.WaitFor(() => Subjects(page).StepperSelectText, t => t != before && !Subjects(page).IsBusy, "next day");
             }
             Assert.Equal(day, Subjects(page).StepperSelectText);
+            Assert.Equal(day, AppHost.Find<Label>(page, "LabelDay").Text);
         }
 
         [Fact]

@@ -67,11 +67,10 @@ namespace AlnoTo.ViewModel
             get => stepperSelectText;
             set
             {
-                // When the current value is "Domingo", the field is moved to "Lunes" before the
-                // new value is compared and stored.
+                // Leaving "Domingo" stores the new value like any other day, so the label is
+                // always told and names the day whose classes are listed.
                 if (stepperSelectText == "Domingo")
                 {
-                    stepperSelectText = "Lunes";
                     SetProperty(ref stepperSelectText, value);
                 }
                 else
