@@ -59,17 +59,17 @@ Thread.Sleep(200);
 
 static void Touch(string verb, string rest)
 {
+    if (verb == "back")
+    {
+        Back();
+        return;
+    }
     var page = TopPage();
     var screen = Screen(page);
     if (verb == "show")
     {
         foreach (var shownView in screen.Where(v => v.Line != null))
             Console.WriteLine($"  {shownView.Line}");
-        return;
-    }
-    if (verb == "back")
-    {
-        Back();
         return;
     }
     if (!new[] { "type", "tap", "flip", "choose", "set", "swipe" }.Contains(verb))
@@ -83,7 +83,7 @@ static void Touch(string verb, string rest)
         ?? throw new InvalidOperationException($"no view \"{rest}\" on {page.GetType().Name}; `show` names them");
     var value = rest.Substring(target.Address.Length).Trim();
     // a disabled view takes no touch, as on the device
-    var touched = verb == "flip" ? Descendants(target.View).OfType<Switch>().First(s => s.IsVisible) : target.View;
+    var touched = verb == "flip" ? Visible(target.View).OfType<Switch>().First() : target.View;
     if (touched is VisualElement { IsEnabled: false })
         throw new InvalidOperationException($"{target.Address} is disabled");
     switch (verb)
@@ -138,12 +138,10 @@ static List<Shown> Screen(Page page)
         foreach (var field in element.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
             if (field.IsDefined(typeof(System.CodeDom.Compiler.GeneratedCodeAttribute)) && field.GetValue(element) is Element named)
                 names.TryAdd(named, field.Name);
-        var view = element as View;
-        var touchable = view is Button || view is InputView || view is Switch || view is Picker || view is Stepper
-            || view is Segments || view is ListView || view?.GestureRecognizers.Count > 0 || view is Layout && Platform.GetRenderer(view) != null;
+        var line = Describe(element);
+        var touchable = line != null && element is not Label { GestureRecognizers.Count: 0 };
         var address = names.TryGetValue(element, out var name) ? name
             : touchable ? $"{around} {counts[around] = counts.GetValueOrDefault(around) + 1}" : null;
-        var line = Describe(element);
         if (line != null || address != null)
             screen.Add(new Shown(address, element, line == null ? null : address == null ? $"- {line}" : $"{address}: {line}"));
         if (element is ListView list)
@@ -205,10 +203,11 @@ static void Rows(ListView list, string address, List<Shown> screen)
     {
         var row = $"{address} {++number}";
         var view = (cell as ViewCell)?.View;
+        var visible = Visible(view).ToList();
         var shown = cell is TextCell textCell ? new[] { $"\"{textCell.Text}\"" }
-            : Visible(view).Select(v => v is Button button ? $"[{button.Text}]" : Describe(v)).Where(s => s != null && s != "tap");
+            : visible.Select(v => v is Button button ? $"[{button.Text}]" : Describe(v)).Where(s => s != null && s != "tap");
         screen.Add(new Shown(row, view, $"{row}: {(header ? "header " : "")}{string.Join(" ", shown)}", header ? () => Tap(view) : tap));
-        foreach (var button in Visible(view).OfType<Button>())
+        foreach (var button in visible.OfType<Button>())
             screen.Add(new Shown($"{row} {button.Text}", button, null));
     }
 
@@ -300,9 +299,6 @@ static void Back()
     else
         Console.WriteLine("[back] nothing to go back to: Android leaves the app");
 }
-
-static IEnumerable<Element> Descendants(Element element)
-    => new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Descendants));
 
 static IEnumerable<Element> Visible(Element element)
     => element is VisualElement { IsVisible: false } || element == null ? Enumerable.Empty<Element>()
