@@ -53,6 +53,9 @@ namespace AlnoTo.Api
 
         static JsonNode Copy(JsonNode node) => node?.DeepClone();
 
+        /// <summary>The JSON object the request carries, where passwords travel.</summary>
+        static async Task<JsonObject> Body(HttpContext context) => await JsonSerializer.DeserializeAsync<JsonObject>(context.Request.Body);
+
         /// <summary>The student whose token the request carries, or null.</summary>
         string TokenOwner(HttpContext context)
         {
@@ -87,14 +90,15 @@ namespace AlnoTo.Api
 
         public void Map(WebApplication app)
         {
-            app.MapPost("/api/Security/Login", (HttpContext c) =>
+            app.MapPost("/api/Security/Login", async (HttpContext c) =>
             {
+                var password = (await Body(c))?["password"]?.ToString();
                 lock (students)
                 {
                     var id = Query(c, "studentId");
                     if (!students.ContainsKey(id))
                         return Results.Unauthorized();
-                    if (students[id]["password"].ToString() != Query(c, "password"))
+                    if (students[id]["password"].ToString() != password)
                         return Json(Answer("Failure", "La contraseña no es correcta."));
                     var token = Guid.NewGuid().ToString("N");
                     tokens[token] = id;
@@ -118,19 +122,23 @@ namespace AlnoTo.Api
                         : Json(new JsonObject { ["type"] = "failure", ["Message"] = "El usuario no existe." });
             });
 
-            app.MapPost("/api/Security/ChangePassword", (HttpContext c) => ForStudent(c, s =>
+            app.MapPost("/api/Security/ChangePassword", async (HttpContext c) =>
             {
-                if (s["password"].ToString() != Query(c, "password"))
-                    return Json(Answer("Failure", "La contraseña actual no es correcta."));
-                s["password"] = Query(c, "newPassword");
-                return Json(Answer("Success", "Contraseña cambiada correctamente."));
-            }));
+                var body = await Body(c);
+                return ForStudent(c, s =>
+                {
+                    if (s["password"].ToString() != body?["password"]?.ToString())
+                        return Json(Answer("Failure", "La contraseña actual no es correcta."));
+                    s["password"] = body["newPassword"]?.ToString();
+                    return Json(Answer("Success", "Contraseña cambiada correctamente."));
+                });
+            });
 
             app.MapGet("/api/Student/GetDetail", (HttpContext c) => ForStudent(c, s => Json(Copy(s["detail"]))));
 
             app.MapPost("/api/Student/EditProfile", async (HttpContext c) =>
             {
-                var profile = await JsonSerializer.DeserializeAsync<JsonObject>(c.Request.Body);
+                var profile = await Body(c);
                 return ForStudent(c, s =>
                 {
                     var email = profile?["StudentEmail"]?.ToString() ?? "";
@@ -173,7 +181,7 @@ namespace AlnoTo.Api
                     {
                         ["CodigoCompleto"] = code,
                         ["Nombre"] = grade["DESC_ASIGNATURA"].ToString(),
-                        ["NombreProfesor"] = grade["NOMBRE_PROFESOR"].ToString().Trim(),
+                        ["NombreProfesor"] = grade["NOMBRE_PROFESOR"]?.ToString().Trim(),
                         ["Calificacion"] = grade["CALIFICACION"].ToString(),
                         ["CRS_CDE"] = grade["CRS_CDE"].ToString(),
                     },
@@ -194,8 +202,8 @@ namespace AlnoTo.Api
                     ["RevisionId"] = (nextRevisionId++).ToString(),
                     ["CourseCode"] = code,
                     ["CourseDescription"] = grade["DESC_ASIGNATURA"].ToString(),
-                    ["ProfesorName"] = grade["NOMBRE_PROFESOR"].ToString().Trim(),
-                    ["ProfesorEmail"] = grade["ProfesorEmail"].ToString(),
+                    ["ProfesorName"] = grade["NOMBRE_PROFESOR"]?.ToString().Trim(),
+                    ["ProfesorEmail"] = grade["ProfesorEmail"]?.ToString(),
                     ["Grade"] = grade["CALIFICACION"].ToString(),
                     ["Comment"] = Query(c, "ComentarioAcedemico"),
                     ["Status"] = new JsonObject { ["IdEstado"] = "1", ["Descripcion"] = "Solicitada", ["Mensaje"] = "" },
@@ -214,8 +222,9 @@ namespace AlnoTo.Api
 
             app.MapPost("/api/Retiro/Retirar", async (HttpContext c) =>
             {
-                var codes = await JsonSerializer.DeserializeAsync<List<string>>(c.Request.Body) ?? new List<string>();
-                return ForStudent(c, s => Withdraw(s, Query(c, "password"), codes));
+                var body = await Body(c);
+                var codes = body?["codes"]?.AsArray().Select(n => n.ToString()).ToList() ?? new List<string>();
+                return ForStudent(c, s => Withdraw(s, body?["password"]?.ToString(), codes));
             });
 
             app.MapGet("/api/Notification/GetList", (HttpContext c) => ForStudent(c, s =>

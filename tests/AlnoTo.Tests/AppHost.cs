@@ -33,6 +33,8 @@ namespace AlnoTo.Tests
         WebApplication api;
         readonly string cacheFolder = Path.Combine(Path.GetTempPath(), "alnoto-tests", Guid.NewGuid().ToString("N"));
         public readonly ConcurrentQueue<string> Alerts = new ConcurrentQueue<string>();
+        /// <summary>The path and query of every request the API was sent.</summary>
+        public readonly ConcurrentQueue<string> Requests = new ConcurrentQueue<string>();
 
         public AppHost(string cache = null)
         {
@@ -44,8 +46,7 @@ namespace AlnoTo.Tests
             var port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             ApiUrl = $"http://127.0.0.1:{port}/";
-            api = ApiServer.Build(new[] { "--urls", ApiUrl });
-            api.StartAsync().GetAwaiter().GetResult();
+            StartApi();
             ApiServices.UrlBase = ApiUrl;
             BlobCache.StorageFolder = cache ?? cacheFolder;
             while (PopupNavigation.Instance.PopupStack.Count > 0)
@@ -58,7 +59,13 @@ namespace AlnoTo.Tests
         public void RestartApi()
         {
             api.StopAsync().GetAwaiter().GetResult();
+            StartApi();
+        }
+
+        void StartApi()
+        {
             api = ApiServer.Build(new[] { "--urls", ApiUrl });
+            api.Use((context, next) => { Requests.Enqueue(context.Request.Path + context.Request.QueryString); return next(context); });
             api.StartAsync().GetAwaiter().GetResult();
         }
         public string CacheFolder => BlobCache.StorageFolder;

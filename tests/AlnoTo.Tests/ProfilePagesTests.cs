@@ -47,6 +47,7 @@ namespace AlnoTo.Tests
             AppHost.Tap(AppHost.Find<Button>(AppHost.Top, "ButtonLogout"));
             AppHost.WaitForPage<LoginPage>();
             host.SignIn(AppHost.Student, "nueva789");
+            Assert.DoesNotContain(host.Requests, r => r.Contains("nueva789"));
         }
 
         [Theory]

@@ -39,6 +39,7 @@ namespace AlnoTo.Tests
             Assert.True(AppCommonData.IsStudentLogin);
             Assert.Equal(AppCommonData.TokenUserLoggin, BlobCache.Secure.GetObject<string>("TokenUser").Wait());
             Assert.Equal(AppHost.Student, BlobCache.Secure.GetLoginAsync().Wait().UserName);
+            Assert.DoesNotContain(host.Requests, r => r.Contains(AppHost.Password));
         }
 
         [Theory]
@@ -63,7 +64,7 @@ namespace AlnoTo.Tests
         {
             using var host = new AppHost();
             var api = new ApiServices();
-            var login = await api.Post<Model.UserSecurityModel>(string.Empty, $"api/Security/Login?studentId={AppHost.OtherStudent}&password={AppHost.OtherPassword}", "", null);
+            var login = await api.Post<Model.UserSecurityModel>(new { password = AppHost.OtherPassword }, $"api/Security/Login?studentId={AppHost.OtherStudent}", "", null);
             var token = ((Model.UserSecurityModel)login.Result).Token;
 
             var foreign = await api.Get<Model.UserDetailsModel>($"api/Student/GetDetail?studentId={AppHost.Student}", "Bearer ", token);

@@ -62,6 +62,7 @@ namespace AlnoTo.Tests
             var withdrawn = vm.RetreatsData.Where(r => r.IsRetreat).Select(r => r.ADV_REQ_CDE);
             Assert.Equal(new[] { "ISW301", "HUM110" }, withdrawn);
             Assert.All(vm.RetreatsData.Where(r => r.IsRetreat), r => Assert.False(r.IsNotIRetreat));
+            Assert.DoesNotContain(host.Requests, r => r.Contains(AppHost.Password));
         }
 
         [Fact]

@@ -32,12 +32,12 @@ namespace AlnoTo.Services
         }
 
         /// <summary>
-        /// Posts the codes of the subjects to withdraw. The body is read on a failure too, because
-        /// it tells why the withdrawal was refused.
+        /// Posts the codes of the subjects to withdraw with the student's password. The body is read
+        /// on a failure too, because it tells why the withdrawal was refused.
         /// </summary>
-        public Task<Response> PostRetreat<T>(List<string> codes, string url, string tokenType, string token)
+        public Task<Response> PostRetreat<T>(List<string> codes, string password, string url, string tokenType, string token)
         {
-            return Send<T>(HttpMethod.Post, url, codes, tokenType, token, true);
+            return Send<T>(HttpMethod.Post, url, new { codes, password }, tokenType, token, true);
         }
 
         public Task<Response> GetLogin(string url)

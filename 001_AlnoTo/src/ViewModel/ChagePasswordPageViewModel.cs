@@ -69,8 +69,8 @@ namespace AlnoTo.ViewModel
                     return;
                 }
 
-                var response = await apiServices.Post<GenericResponseApi>(null, "api/Security/ChangePassword?studentId=" + AppCommonData.StudenIdLoggin
-                    + "&password=" + Uri.EscapeDataString(CurrentPassword) + "&newPassword=" + Uri.EscapeDataString(NewPassword), "Bearer ", AppCommonData.TokenUserLoggin);
+                var response = await apiServices.Post<GenericResponseApi>(new { password = CurrentPassword, newPassword = NewPassword },
+                    "api/Security/ChangePassword?studentId=" + AppCommonData.StudenIdLoggin, "Bearer ", AppCommonData.TokenUserLoggin);
                 if (response.IsSuccess)
                 {
                     var result = (GenericResponseApi)response.Result;

@@ -158,8 +158,7 @@ namespace AlnoTo.ViewModel
 
 
 
-                    var response = await apiServices.Post<UserSecurityModel>(string.Empty, "api/Security/Login?studentId=" + Uri.EscapeDataString(IdStudent) +
-                        "&password=" + Uri.EscapeDataString(PasswordStudent), "", null);
+                    var response = await apiServices.Post<UserSecurityModel>(new { password = PasswordStudent }, "api/Security/Login?studentId=" + Uri.EscapeDataString(IdStudent), "", null);
 
 
                     if (response.IsSuccess)

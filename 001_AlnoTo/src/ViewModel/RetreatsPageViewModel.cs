@@ -45,7 +45,7 @@ namespace AlnoTo.ViewModel
                 }
                 if (connection.IsConnected == true)
                 {
-                        Response repo = await apiServices.PostRetreat<WithdrawResponseApi>(codesForRetreats, "api/Retiro/Retirar?" + "studentId=" + AppCommonData.StudenIdLoggin + "&password=" + Uri.EscapeDataString(arg ?? "") + "&machineName=" + machineName + "&ipAddress=" + ipAddress, "Bearer ", AppCommonData.TokenUserLoggin);
+                        Response repo = await apiServices.PostRetreat<WithdrawResponseApi>(codesForRetreats, arg ?? "", "api/Retiro/Retirar?" + "studentId=" + AppCommonData.StudenIdLoggin + "&machineName=" + machineName + "&ipAddress=" + ipAddress, "Bearer ", AppCommonData.TokenUserLoggin);
                         var responsew = (WithdrawResponseApi)repo.Result;
                         if (repo.IsSuccess == true)
                         {
@@ -89,6 +89,7 @@ namespace AlnoTo.ViewModel
                         }
                 }
                 else {
+                    UserDialogs.Instance.HideLoading();
                     await dialogServices.ShowMessage("Mensaje", CommonMessageUI.NotInternetAccess);
                 }
             });
