@@ -17,7 +17,8 @@ namespace AlnoTo.Droid.Renderes
         {
             base.OnElementChanged(e);
 
-            if (this.Control != null)
+            // At teardown the element goes away while the control stays: nothing to colour then.
+            if (this.Control != null && e.NewElement != null)
             {
                 this.UpdateBarColor();
             }

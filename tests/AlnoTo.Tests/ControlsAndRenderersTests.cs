@@ -47,6 +47,7 @@ namespace AlnoTo.Tests
             Assert.Equal(orange, renderer.Control.IndeterminateDrawable.FilterColor);
             AppHost.Ui(() => bar.ProgressValue = 1);
             Assert.Equal((100, 25), (renderer.Control.Max, renderer.Control.Progress));
+            AppHost.Ui(() => renderer.SetElement(null));
 
             var button = (TextAlignLeftButtonRenderer)Platform.GetRenderer(AppHost.Find<Button>(dashboard, "ButtonRefresh"));
             Assert.Equal(Android.Views.GravityFlags.Left, button.Control.Gravity);

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reactive.Linq;
@@ -25,6 +26,20 @@ namespace AlnoTo.Tests
 
         [Fact]
         public void DashboardShowsTheStudentTheIndexesAndTheHolds()
+        {
+            // a phone in Spanish reads a comma as the decimal point; the API's totals carry a dot
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("es-ES");
+            try
+            {
+                ShowsTheStudentTheIndexesAndTheHolds();
+            }
+            finally
+            {
+                CultureInfo.DefaultThreadCurrentCulture = null;
+            }
+        }
+
+        static void ShowsTheStudentTheIndexesAndTheHolds()
         {
             using var host = new AppHost();
             host.Start();
@@ -69,6 +84,8 @@ namespace AlnoTo.Tests
             var dashboard = host.SignIn(AppHost.OtherStudent, AppHost.OtherPassword);
 
             WaitText(dashboard, "LabelStatus", "INACTIVO");
+            WaitText(dashboard, "LabelTrimesters", "Trimestres: 4/12");
+            Assert.Equal("Rafael Peña", Text(dashboard, "LabelAdviserName"));
             Assert.False(AppHost.Find<StackLayout>(dashboard, "AlertList").IsVisible);
         }
 
@@ -131,7 +148,13 @@ namespace AlnoTo.Tests
             Assert.Equal("20190001", Text(profile, "LabelId"));
             Assert.Equal("Ingeniería de Software", Text(profile, "LabelCarrer"));
             Assert.Equal("ACTIVO", Text(profile, "LabelStatus"));
-            Assert.NotNull(AppHost.Find<Image>(profile, "ImageStudent").Source);
+            var photo = (StreamImageSource)AppHost.Find<Image>(profile, "ImageStudent").Source;
+            for (int load = 0; load < 2; load++)
+            {
+                using var read = new MemoryStream();
+                photo.Stream(System.Threading.CancellationToken.None).Result.CopyTo(read);
+                Assert.True(read.Length > 0, "the photo at load " + load);
+            }
 
             var opens = new (string Button, System.Type Page)[]
             {

@@ -63,6 +63,15 @@ namespace AlnoTo.Tests
         }
 
         [Fact]
+        public void ASubjectWithoutATeacherIsListed()
+        {
+            using var host = new AppHost();
+            var vm = (QualificationPageViewModel)host.OpenFromMenu(GradesEntry, AppHost.OtherStudent, AppHost.OtherPassword).BindingContext;
+            AppHost.WaitFor(() => vm.ExpandedGroups?.Count, n => n == 1, "the graded subject");
+            Assert.Equal(("Introducción a la Administración", null), (vm.ExpandedGroups[0].SubjectName, vm.ExpandedGroups[0].TeacherName));
+        }
+
+        [Fact]
         public void ReviewRequestRefusals()
         {
             using var host = new AppHost();

@@ -44,23 +44,23 @@ namespace AlnoTo.Tests
             using var host = new AppHost();
             var page = host.OpenFromMenu(PensumEntry);
             var vm = (RecordPageViewModel)page.BindingContext;
-            AppHost.WaitFor(() => Record(vm), r => r.SequenceEqual(new[] { "Cálculo I", "Introducción a la Programación" }), "trimester 0");
-            Assert.Equal("Créditos: 7/7", AppHost.Find<Label>(page, "LabelCredits").Text);
+            AppHost.WaitFor(() => Record(vm), r => r.SequenceEqual(new[] { "Cálculo I", "Introducción a la Programación" }), "trimester 1");
+            Assert.Equal(("Trimestre número: 1", "Créditos: 7/7"), (vm.StepperSelectText, AppHost.Find<Label>(page, "LabelCredits").Text));
             var picker = AppHost.Find<Picker>(page, "Mypicker");
-            AppHost.WaitFor(() => (picker.SelectedItem as ProgramStudentModel)?.ProgramCode, c => c == "MAT", "second programme preselected");
+            AppHost.WaitFor(() => (picker.SelectedItem as ProgramStudentModel)?.ProgramCode, c => c == "ISW", "the programme of the record preselected");
 
+            Step(page, vm, 2, "Trimestre número: 2");
+            AppHost.WaitFor(() => vm.CreditsAccumulatedTaken, c => c == "4/8", "credits of trimester 2");
+            Step(page, vm, 0, "Trimestre número: 1");
+            Step(page, vm, 0, "Trimestre número: 4");
+            AppHost.WaitFor(() => Record(vm), r => r.SequenceEqual(new[] { "Ingeniería de Requisitos" }), "trimester 4");
             Step(page, vm, 2, "Trimestre número: 1");
-            AppHost.WaitFor(() => vm.CreditsAccumulatedTaken, c => c == "4/8", "credits of trimester 1");
-            Step(page, vm, 0, "Trimestre número: 0");
-            Step(page, vm, 0, "Trimestre número: 3");
-            AppHost.WaitFor(() => Record(vm), r => r.SequenceEqual(new[] { "Ingeniería de Requisitos" }), "trimester 3");
-            Step(page, vm, 2, "Trimestre número: 0");
 
             var swipe = AppHost.Find<StackLayoutAwesome>(page, "SwipeRecord");
             Fling(swipe, 300, 40);
-            AppHost.WaitFor(() => vm.StepperSelectText, t => t == "Trimestre número: 3", "a swipe to the left");
+            AppHost.WaitFor(() => vm.StepperSelectText, t => t == "Trimestre número: 4", "a swipe to the left");
             Fling(swipe, 40, 300);
-            AppHost.WaitFor(() => vm.StepperSelectText, t => t == "Trimestre número: 0", "a swipe to the right");
+            AppHost.WaitFor(() => vm.StepperSelectText, t => t == "Trimestre número: 1", "a swipe to the right");
         }
 
         [Fact]
@@ -72,6 +72,8 @@ namespace AlnoTo.Tests
             var history = AppHost.Find<AcademicHistorialPage>(page, "AcademicHistory");
             AppHost.WaitFor(() => AppHost.Find<Picker>(history, "Mypicker").ItemsSource?.Count, n => n == 2, "history's programmes");
             AppHost.WaitFor(() => picker.ItemsSource?.Count, n => n == 2, "pensum's programmes");
+            var shown = (ProgramStudentModel)AppHost.Find<Picker>(history, "Mypicker").SelectedItem;
+            Assert.Equal(AppCommonData.StudenProgramCode, shown.ProgramCode);
 
             AppHost.Ui(() => picker.SelectedIndex = 0);
             AppHost.Tap(AppHost.Find<Label>(page, "LabelTabHistory"));
@@ -95,7 +97,7 @@ namespace AlnoTo.Tests
             var vm = (RecordPageViewModel)page.BindingContext;
 
             AppHost.WaitFor(() => vm.SelectedProgramText?.ProgramCode, c => c == "ADM", "the only programme");
-            AppHost.WaitFor(() => Record(vm), r => r.SequenceEqual(new[] { "Introducción a la Administración" }), "its trimester 0");
+            AppHost.WaitFor(() => Record(vm), r => r.SequenceEqual(new[] { "Introducción a la Administración" }), "its trimester 1");
         }
 
         [Fact]

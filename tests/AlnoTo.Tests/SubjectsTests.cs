@@ -39,6 +39,7 @@ namespace AlnoTo.Tests
             var vm = Subjects(page);
 
             AppHost.WaitFor(() => vm.ExpandedGroups.Count, n => n == 4, "four courses");
+            AppHost.WaitFor(() => vm.IsVisible, visible => visible, "the course list shown");
             Assert.Equal("Ingeniería de Requisitos", vm.ExpandedGroups[0].SubjectName);
             Assert.Equal("Pedro Antonio Almonte Reyes", vm.ExpandedGroups[0].TeacherName);
             Assert.Equal("Asignaturas: 4", AppHost.Find<Label>(page, "LabelCountSubjects").Text);
@@ -67,6 +68,9 @@ namespace AlnoTo.Tests
             AppHost.WaitFor(() => Schedule(page), s => s.SequenceEqual(new[] { "Ingeniería de Requisitos 08:00-10:00" }), "Monday");
             StepTo(page, "Sábado", "<");
             AppHost.WaitFor(() => Schedule(page), s => s.SequenceEqual(new[] { "Ética Profesional 09:00-11:00" }), "Saturday");
+            StepTo(page, "Lunes", ">");
+            AppHost.Ui(() => Subjects(page).StepperSelectText = "Domingo");
+            StepTo(page, "Sábado", "<");
             StepTo(page, "Lunes", ">");
 
             var hours = AppHost.Find<ListView>(page, "ListViewHours");

@@ -52,9 +52,8 @@ namespace AlnoTo.Pages
 
                     Mypicker.ItemsSource = result;
                     Mypicker.ItemDisplayBinding = new Binding("ProgramDesc");
-                    // Index 1 selects the second program in the list. A one-item list gives an
-                    // out-of-range index, and the catch below handles that exception.
-                    Mypicker.SelectedIndex = 1;
+                    // The first program is chosen: the one whose code is stored above.
+                    Mypicker.SelectedIndex = 0;
                 }
 
             }

@@ -79,8 +79,9 @@ namespace AlnoTo.Pages
                     }
                     Mypicker.ItemsSource = list;
                     Mypicker.ItemDisplayBinding = new Binding("ProgramDesc");
-                    // This preselects index 1, the second program in the list.
-                    Mypicker.SelectedIndex = 1;
+                    // This preselects the first program, the one whose code is stored above and
+                    // whose pensum the view model loads.
+                    Mypicker.SelectedIndex = 0;
                 }
             }
             catch (Exception ex)

@@ -43,7 +43,7 @@ namespace AlnoTo.Pages
         }
         protected override Task OnDisappearingAnimationBegin()
         {
-            return Content.FadeTo(1, 250);
+            return Content.FadeTo(0, 250);
         }
         protected override bool OnBackButtonPressed()
         {

@@ -80,8 +80,7 @@ namespace AlnoTo.ViewModel
 
 
         /// <summary>
-        /// The field is assigned before SetProperty, so SetProperty sees equal values and raises no
-        /// event for Expanded; only ImageChaged is announced.
+        /// A change announces Expanded and then ImageChaged, the icon that follows it.
         /// </summary>
         public bool Expanded
         {
@@ -90,7 +89,6 @@ namespace AlnoTo.ViewModel
             {
                 if (expanded != value)
                 {
-                    expanded = value;
                     SetProperty(ref expanded, value);
                     OnPropertyChanged("ImageChaged");
                 }
@@ -129,12 +127,13 @@ namespace AlnoTo.ViewModel
         }
 
         /// <summary>
-        /// Change notifications go through this event, not through the collection's own
-        /// PropertyChanged.
+        /// Change notifications go through the collection's own PropertyChanged, which bindings
+        /// listen to, and through this event.
         /// </summary>
         public event PropertyChangedEventHandler PropertyChangedCustom;
         public void OnPropertyChanged([CallerMemberName] string propertyName = "")
         {
+            base.OnPropertyChanged(new PropertyChangedEventArgs(propertyName));
             var changed = PropertyChangedCustom;
             if (changed == null)
                 return;

@@ -350,10 +350,10 @@ namespace AlnoTo.ViewModel
             }
             catch (KeyNotFoundException ex)
             {
-                // A missing cache entry, for example after being offline or after a failed
-                // request, triggers a reload. The counter allows tried values 0 through 5, so
-                // there are at most six extra attempts before the error is dropped silently.
-                if (tried <= 5)
+                // A missing cache entry after a failed request triggers a reload. Offline, the
+                // user has been told once and nothing is retried. The counter allows tried values
+                // 0 through 5, so there are at most six extra attempts.
+                if (tried <= 5 && CrossConnectivity.Current.IsConnected)
                 {
                     tried++;
                     // The reload is not awaited, so the finally block below clears IsBusy while
@@ -400,9 +400,8 @@ namespace AlnoTo.ViewModel
                 StudentStatus = "INACTIVO";
                 AppCommonData.StudentStatusCache = "INACTIVO";
             }
-            // A null Image makes MemoryStream throw, and the rest of the fields below are then
-            // never filled. The error ends in the generic handler in LoadData.
-            using (var ms = new MemoryStream(studentDetailsLocal.Image))
+            // A student without a photo gets no bitmap, and the fields below are still filled.
+            using (var ms = new MemoryStream(studentDetailsLocal.Image ?? new byte[0]))
             using (var stream = new SKManagedStream(ms))
             {
                 AppCommonData.tbitmap = SKBitmap.Decode(stream);
@@ -429,13 +428,13 @@ namespace AlnoTo.ViewModel
             {
                 studentDetailsLocal.TotalCredits = studentDetailsLocal.TotalCredits.Remove(3);
             }
-            TrimestreCursados = StudentTrimestreStudied + "/" + Math.Round(Convert.ToDecimal(studentDetailsLocal.TotalTrimesters));
-            CreditosAprobados = StudentApprovedCredits + "/" + Math.Round(Convert.ToDecimal(studentDetailsLocal.TotalCredits));
+            TrimestreCursados = StudentTrimestreStudied + "/" + Math.Round(Convert.ToDecimal(studentDetailsLocal.TotalTrimesters, CultureInfo.InvariantCulture));
+            CreditosAprobados = StudentApprovedCredits + "/" + Math.Round(Convert.ToDecimal(studentDetailsLocal.TotalCredits, CultureInfo.InvariantCulture));
             AsignaturasAprobadas = StudentApprovedCourses + "/" + studentDetailsLocal.TotalCourses;
 
-            totalTrimestresCursados = Math.Round(Convert.ToDecimal(studentDetailsLocal.TotalTrimesters));
-            totalCreditosAprobados = Math.Round(Convert.ToDecimal(studentDetailsLocal.TotalCredits));
-            totalAsignaturasAprobadas = Decimal.Parse(studentDetailsLocal.TotalCourses);
+            totalTrimestresCursados = Math.Round(Convert.ToDecimal(studentDetailsLocal.TotalTrimesters, CultureInfo.InvariantCulture));
+            totalCreditosAprobados = Math.Round(Convert.ToDecimal(studentDetailsLocal.TotalCredits, CultureInfo.InvariantCulture));
+            totalAsignaturasAprobadas = Decimal.Parse(studentDetailsLocal.TotalCourses, CultureInfo.InvariantCulture);
 
             // A total of zero is divided as 1 to avoid a division by zero, so the percentage then
             // equals the raw count times 100. For example, 12 of 40 trimesters gives

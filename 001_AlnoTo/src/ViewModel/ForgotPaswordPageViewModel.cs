@@ -174,7 +174,8 @@ namespace AlnoTo.ViewModel
             }
             catch (Exception)
             {
-              
+                Acr.UserDialogs.UserDialogs.Instance.HideLoading();
+                await dialogServices.ShowMessage("Mensaje", CommonMessageUI.Error500Message);
                 return;
                
             }

@@ -86,12 +86,11 @@ namespace AlnoTo.ViewModel
                         var model = (UserDetailsModel)response.Result;
 
                         //Converting a Bytearraystring to ImageSource
-                        var streamObj = new MemoryStream(model.Image);
-                        // The factory hands back the same stream each time it runs; once that
-                        // stream has been read to its end, another read returns no bytes.
+                        // The factory hands back a new stream over the photo each time it runs, so
+                        // every load of the image reads it whole; no photo gives an empty image.
                         ImageStundet = ImageSource.FromStream(() =>
                         {
-                            return streamObj;
+                            return new MemoryStream(model.Image ?? new byte[0]);
                         });
                         StudentFullName = AppCommonData.StudenNameCache;
                         StudenId = AppCommonData.StudenIdLoggin;

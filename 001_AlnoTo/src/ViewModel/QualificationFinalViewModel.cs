@@ -73,10 +73,6 @@ namespace AlnoTo.ViewModel
             {
                 if (expanded != value)
                 {
-                    // The field is assigned before SetProperty, so SetProperty sees equal values
-                    // and returns without raising a change for Expanded itself; only the
-                    // ImageChaged notification below is raised.
-                    expanded = value;
                     SetProperty(ref expanded, value);
 
                     OnPropertyChanged("ImageChaged");
@@ -165,13 +161,14 @@ namespace AlnoTo.ViewModel
         }
 
         /// <summary>
-        /// Notifications go to this separate event, so a listener subscribed only through the
-        /// standard PropertyChanged event does not receive them.
+        /// Notifications go to the standard PropertyChanged event, which bindings listen to, and to
+        /// this separate event.
         /// </summary>
         public event PropertyChangedEventHandler PropertyChangedCustom;
 
         public void OnPropertyChanged([CallerMemberName] string propertyName = "")
         {
+            base.OnPropertyChanged(new PropertyChangedEventArgs(propertyName));
             var changed = PropertyChangedCustom;
             if (changed == null)
                 return;

@@ -58,9 +58,6 @@ namespace AlnoTo.ViewModel
             {
                 if (expanded != value)
                 {
-                    // As in the final-grade group, the early assignment makes SetProperty a no-op
-                    // for Expanded, so only ImageChaged is announced.
-                    expanded = value;
                     SetProperty(ref expanded, value);
 
                     OnPropertyChanged("ImageChaged");
@@ -137,13 +134,13 @@ namespace AlnoTo.ViewModel
         }
 
         /// <summary>
-        /// Raised instead of the base collection's PropertyChanged, so only handlers attached here
-        /// see property updates.
+        /// Raised with the base collection's PropertyChanged, which bindings listen to.
         /// </summary>
         public event PropertyChangedEventHandler PropertyChangedCustom;
 
         public void OnPropertyChanged([CallerMemberName] string propertyName = "")
         {
+            base.OnPropertyChanged(new PropertyChangedEventArgs(propertyName));
             var changed = PropertyChangedCustom;
             if (changed == null)
                 return;

@@ -174,9 +174,8 @@ namespace AlnoTo.ViewModel
                 {
                     if (itemFinalStudent.RevisionRemainingTime != null)
                     {
-                        // Trim is called on the teacher name without a null check, so a null name
-                        // throws here.
-                        Groups.Add(new QualificationFinalViewModel(itemFinalStudent.DESC_ASIGNATURA, "", itemFinalStudent.NOMBRE_PROFESOR.Trim(), itemFinalStudent.ProfesorEmail, itemFinalStudent.CRS_CDE, (double)itemFinalStudent.RevisionRemainingTime, false)
+                        // A row without a teacher name is listed with none.
+                        Groups.Add(new QualificationFinalViewModel(itemFinalStudent.DESC_ASIGNATURA, "", itemFinalStudent.NOMBRE_PROFESOR?.Trim(), itemFinalStudent.ProfesorEmail, itemFinalStudent.CRS_CDE, (double)itemFinalStudent.RevisionRemainingTime, false)
                     {
                         new QualificationFinalExpandModel { Credits = Math.Round((double)itemFinalStudent.CREDITOS).ToString(), Points = itemFinalStudent.PUNTOS_APROB, Qualification = itemFinalStudent.CALIFICACION, Cod_Subj = itemFinalStudent.CRS_CDE , RevisionRemainingTime = itemFinalStudent.RevisionRemainingTime, IsRevisionEnable = itemFinalStudent.Revisada}
                         

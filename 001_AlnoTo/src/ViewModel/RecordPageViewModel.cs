@@ -207,8 +207,8 @@ namespace AlnoTo.ViewModel
                     // duplicate every trimester in the stepper list.
                     LoandTrimesters(listofTrimestersWillStudy);
 
-                    // StepperSelectText still holds its initial "Trimestre número: 0" here, so the
-                    // first screen shows trimester 0 whatever the list contains.
+                    // The first screen shows the first trimester of the list.
+                    StepperSelectText = list_trimesters.FirstOrDefault() ?? StepperSelectText;
                     int numTrimesterSelect = ExtractNumberSpecialMethod(StepperSelectText);
 
                     IEnumerable<RecordModel> listofSubjectsByTrimester = Collection_cachemodelo_complete_Careers
@@ -430,10 +430,9 @@ namespace AlnoTo.ViewModel
             try
             {
 
-                //decrese value
-                if (StepperSelectText == "Trimestre número: 0")
+                //decrese value: stepping left from the first trimester wraps to the last one
+                if (StepperSelectText == list_trimesters[0])
                 {
-                    // With an empty list_trimesters this indexes -1 and throws, swallowed below.
                     StepperSelectText = list_trimesters[list_trimesters.Count - 1];
                 }
                 else

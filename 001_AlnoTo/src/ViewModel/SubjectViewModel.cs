@@ -156,13 +156,14 @@ namespace AlnoTo.ViewModel
         public event PropertyChangedEventHandler PropertyChangedCustom;
 
         /// <summary>
-        /// Notifications go only to PropertyChangedCustom subscribers; with none attached this does
-        /// nothing.
+        /// Notifications go to the collection's standard PropertyChanged, which bindings listen to,
+        /// and to PropertyChangedCustom subscribers.
         /// </summary>
         public void OnPropertyChanged([CallerMemberName] string propertyName = "")
         {
             // The handler is copied first so an unsubscribe between the null check and the call
             // cannot leave it null.
+            base.OnPropertyChanged(new PropertyChangedEventArgs(propertyName));
             var handler = PropertyChangedCustom;
 
             if (handler == null)

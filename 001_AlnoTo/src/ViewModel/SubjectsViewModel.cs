@@ -171,9 +171,8 @@ namespace AlnoTo.ViewModel
             finally
             {
                 IsBusy = false;
-                // The course list stays hidden after loading. It is shown again through
-                // SubjectSegmentSelect.
-                IsVisible = false;
+                // After loading, the course list shows when its segment is the selected one.
+                IsVisible = SubjectSegmentSelect == 0;
                 ActivityIndicatorSubjects = false;
             }
         }
@@ -622,8 +621,9 @@ namespace AlnoTo.ViewModel
 
             try
             {
-                // Stepping left from Monday wraps to Saturday, Days[5].
-                if (StepperSelectText == "Lunes")
+                // Stepping left from Monday wraps to Saturday, Days[5], and so does stepping left
+                // from Sunday, which is not in Days.
+                if (StepperSelectText == "Lunes" || !Days.Contains(StepperSelectText))
                     StepperSelectText = Days[5];
                 else
                 {
