@@ -135,7 +135,7 @@ namespace AlnoTo.Tests
         }
 
         [Fact]
-        public void ProfileShowsTheStudentAndItsButtonsOpenTheirPages()
+        public async System.Threading.Tasks.Task ProfileShowsTheStudentAndItsButtonsOpenTheirPages()
         {
             using var host = new AppHost();
             host.Start();
@@ -152,7 +152,7 @@ namespace AlnoTo.Tests
             for (int load = 0; load < 2; load++)
             {
                 using var read = new MemoryStream();
-                photo.Stream(System.Threading.CancellationToken.None).Result.CopyTo(read);
+                (await photo.Stream(System.Threading.CancellationToken.None)).CopyTo(read);
                 Assert.True(read.Length > 0, "the photo at load " + load);
             }
 
