@@ -161,9 +161,9 @@ namespace AlnoTo.ViewModel
         /// </summary>
         public void OnPropertyChanged([CallerMemberName] string propertyName = "")
         {
+            base.OnPropertyChanged(new PropertyChangedEventArgs(propertyName));
             // The handler is copied first so an unsubscribe between the null check and the call
             // cannot leave it null.
-            base.OnPropertyChanged(new PropertyChangedEventArgs(propertyName));
             var handler = PropertyChangedCustom;
 
             if (handler == null)
