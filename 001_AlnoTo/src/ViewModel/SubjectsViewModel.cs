@@ -182,12 +182,12 @@ namespace AlnoTo.ViewModel
         void Loandata(ObservableCollection<SubjectsModel> resultsCache)
         {
             // Totals are decimal sums of the per-course strings, so "3" and "4.5" give "7.5".
-            // Convert.ToDecimal parses with the current culture, turns a null string into 0 and
-            // throws FormatException on non-numeric text; Initialization catches that and leaves
-            // the screen empty.
-            AllCredictsBySubjects = resultsCache.Select(currentCourses => Convert.ToDecimal(currentCourses.CREDITOS)).Sum().ToString();
-            AllLaboratorieSubjects = resultsCache.Select(currentCourses => Convert.ToDecimal(currentCourses.LAB)).Sum().ToString();
-            AllTheorySubjects = resultsCache.Select(currentCourses => Convert.ToDecimal(currentCourses.TEO)).Sum().ToString();
+            // Convert.ToDecimal reads the API's dot as the decimal point on any device, turns a
+            // null string into 0 and throws FormatException on non-numeric text; Initialization
+            // catches that and leaves the screen empty.
+            AllCredictsBySubjects = resultsCache.Select(currentCourses => Convert.ToDecimal(currentCourses.CREDITOS, CultureInfo.InvariantCulture)).Sum().ToString();
+            AllLaboratorieSubjects = resultsCache.Select(currentCourses => Convert.ToDecimal(currentCourses.LAB, CultureInfo.InvariantCulture)).Sum().ToString();
+            AllTheorySubjects = resultsCache.Select(currentCourses => Convert.ToDecimal(currentCourses.TEO, CultureInfo.InvariantCulture)).Sum().ToString();
             AllCountSubjects = resultsCache.Count.ToString();
 
             // With no courses a single placeholder group is shown, so the list and the totals
