@@ -2,6 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 
+using Akavache;
 using AlnoTo.Helpers;
 using AlnoTo.Model;
 using AlnoTo.Services;
@@ -66,7 +67,7 @@ namespace AlnoTo.ViewModel
                 // a stale statement is fetched again.
                 if (billingsDataCache.Contains("billingsDataCache"))
                 {
-                    var billingsData = await Akavache.JsonSerializationMixin.GetObject<BillsModel>(cache, "billingsDataCache");
+                    var billingsData = await cache.GetObject<BillsModel>("billingsDataCache");
 
                     LoandOfflineBills(billingsData);
 
@@ -202,8 +203,7 @@ namespace AlnoTo.ViewModel
             {
                 var listbillsResult = (BillsModel)_response.Result;
 
-                await Akavache.JsonSerializationMixin.InsertObject(
-                     cache,
+                await cache.InsertObject(
                      "billingsDataCache",
                      listbillsResult,
                      DateTimeOffset.Now.AddMinutes(5));

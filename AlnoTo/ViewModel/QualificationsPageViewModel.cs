@@ -7,6 +7,7 @@ using Xamarin.Forms;
 using AlnoTo.Model;
 using AlnoTo.Services;
 using Plugin.Connectivity;
+using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Services;
 using System.Collections.ObjectModel;
 using System.Reactive.Linq;
@@ -496,7 +497,7 @@ namespace AlnoTo.ViewModel
                 {
                     var popup = new QuealificationPoppup(response.Result);
 
-                    await Rg.Plugins.Popup.Extensions.NavigationExtension.PushPopupAsync(Application.Current.MainPage.Navigation, popup);
+                    await Application.Current.MainPage.Navigation.PushPopupAsync(popup);
 
                     return;
                 }
