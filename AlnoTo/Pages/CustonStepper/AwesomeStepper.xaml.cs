@@ -7,19 +7,9 @@ using Xamarin.Forms.Xaml;
 
 namespace AlnoTo.Pages.CustonStepper
 {
-	[global::Xamarin.Forms.Xaml.XamlFilePathAttribute("Pages\\CustonStepper\\AwesomeStepper.xaml")]
-	public class AwesomeStepper : global::Xamarin.Forms.Grid
+	public partial class AwesomeStepper : Grid
 	{
         private List<string> Days;
-
-        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "0.0.0.0")]
-        private CachedImage ImageLeft;
-
-        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "0.0.0.0")]
-        private Label LabelChange;
-
-        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "0.0.0.0")]
-        private CachedImage ImagerRight;
 
 		/// <summary>
 		/// The label must be set after InitializeComponent, because LabelChange is null until
@@ -78,15 +68,6 @@ namespace AlnoTo.Pages.CustonStepper
             // this does not throw.
             var d = Days.FindIndex(c => c.Contains(LabelChange.Text));
             LabelChange.Text = Days[(d + 1)];
-        }
-
-        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "0.0.0.0")]
-        private void InitializeComponent()
-        {
-            this.LoadFromXaml(typeof(AwesomeStepper));
-            ImageLeft = this.FindByName<CachedImage>("ImageLeft");
-            LabelChange = this.FindByName<Label>("LabelChange");
-            ImagerRight = this.FindByName<CachedImage>("ImagerRight");
         }
     }
 }
