@@ -131,11 +131,11 @@ namespace AlnoTo.ViewModel
                 // and 4 (banker's rounding) giving 6, not 6.0 from a raw sum.
                 double total_creditHrs = Clonelist.Sum(flistofSubjectsByTrimester => Math.Round(flistofSubjectsByTrimester.CREDIT_HRS));
                 // Subjects with no taken credits are skipped instead of counted as zero.
-                var test = Clonelist.Select(flistofSubjectsByTrimester => new { flistofSubjectsByTrimester, flistofSubjectsByTrimester.CREDIT_HRS_TAKEN })
-                    .Where(c => c.CREDIT_HRS_TAKEN.HasValue)
-                    .Sum(c => Math.Round(c.CREDIT_HRS_TAKEN.Value));
-                CreditsAccumulatedTaken = $"{test.ToString()}";
-                CreditsAccumulated = $"{total_creditHrs.ToString()}";
+                double total_credittaken = Clonelist
+                    .Where(flistofSubjectsByTrimester => flistofSubjectsByTrimester.CREDIT_HRS_TAKEN.HasValue)
+                    .Sum(flistofSubjectsByTrimester => Math.Round(flistofSubjectsByTrimester.CREDIT_HRS_TAKEN.Value));
+                CreditsAccumulatedTaken = total_credittaken.ToString();
+                CreditsAccumulated = total_creditHrs.ToString();
                 // Ends as "taken/total", e.g. "6/9"; the first assignment only holds the taken
                 // part briefly and raises a change notification with it.
                 CreditsAccumulatedTaken = $"{CreditsAccumulatedTaken}/{CreditsAccumulated}";
@@ -214,15 +214,15 @@ namespace AlnoTo.ViewModel
                     IEnumerable<RecordModel> listofSubjectsByTrimester = Collection_cachemodelo_complete_Careers
                                 .OrderBy(fpensumsRecords => fpensumsRecords.TRM_PENSUM_INT)
                                .Where(fpensumsRecords => fpensumsRecords.TRM_PENSUM_INT == numTrimesterSelect);
-                    var test = listofSubjectsByTrimester.ToArray();
-                    double total_creditHrs = test.Select(flistofSubjectsByTrimester => Math.Round(flistofSubjectsByTrimester.CREDIT_HRS)).Sum();
-                    double total_credittaken = test.Select(flistofSubjectsByTrimester => new { flistofSubjectsByTrimester, flistofSubjectsByTrimester.CREDIT_HRS_TAKEN })
-                        .Where(c => c.CREDIT_HRS_TAKEN.HasValue)
-                        .Select(c => Math.Round(c.CREDIT_HRS_TAKEN.Value)).Sum();
+                    var subjectsByTrimester = listofSubjectsByTrimester.ToArray();
+                    double total_creditHrs = subjectsByTrimester.Select(flistofSubjectsByTrimester => Math.Round(flistofSubjectsByTrimester.CREDIT_HRS)).Sum();
+                    double total_credittaken = subjectsByTrimester
+                        .Where(flistofSubjectsByTrimester => flistofSubjectsByTrimester.CREDIT_HRS_TAKEN.HasValue)
+                        .Select(flistofSubjectsByTrimester => Math.Round(flistofSubjectsByTrimester.CREDIT_HRS_TAKEN.Value)).Sum();
                     CreditsAccumulatedTaken = total_credittaken.ToString();
                     CreditsAccumulated = total_creditHrs.ToString();
                     CreditsAccumulatedTaken = $"{CreditsAccumulatedTaken}/{CreditsAccumulated}";
-                    foreach (var item in test)
+                    foreach (var item in subjectsByTrimester)
                     {
                         AllSubjectsBytrimester.Add(new RecordDataModel()
                         {

@@ -482,22 +482,18 @@ namespace AlnoTo.ViewModel
 
                 case "Sábado":
                     ActivityIndicatorSubjects = true;
-                    var query = currentCoursesStudents.Where(FCurrentCoursesStudents => !string.IsNullOrWhiteSpace(FCurrentCoursesStudents.SABADO)).OrderBy(x => x.SABADO.Substring(0, 2));
                     // The ordered query is materialised into a list once, so the Any check and the
                     // loop do not each evaluate the sort.
-                    var querytemp = query as IList<SubjectsModel>;
+                    var orderableSaturday = currentCoursesStudents.Where(FCurrentCoursesStudents => !string.IsNullOrWhiteSpace(FCurrentCoursesStudents.SABADO)).OrderBy(x => x.SABADO.Substring(0, 2)).ToList();
 
-                    if (!(query is IList<SubjectsModel>))
-                        querytemp = query.ToList<SubjectsModel>();
-
-                    if (!querytemp.Any())
+                    if (!orderableSaturday.Any())
                     {
                         SchedulesData.Add(new SchedulesModel { SubjectName = "No tiene asignaturas en este día" });
                         ActivityIndicatorSubjects = false;
                         break;
                     }
 
-                    foreach (var itemOrderableSaturday in querytemp)
+                    foreach (var itemOrderableSaturday in orderableSaturday)
                     {
                         SchedulesData.Add(new SchedulesModel
                         {
