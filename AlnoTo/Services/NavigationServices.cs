@@ -105,8 +105,6 @@ namespace AlnoTo.Services
 
         public async Task NavigateToForgotPage()
         {
-            var currentPage = Application.Current.MainPage.Navigation.NavigationStack;
-            
             await Application.Current.MainPage.Navigation.PushAsync(new Pages.ForgotPasswordPage());
         }
         

@@ -168,8 +168,7 @@ namespace AlnoTo.ViewModel
                         if (user.Type.Contains("Failure") == true)
                         {
                             Acr.UserDialogs.UserDialogs.Instance.HideLoading();
-                            string mess = user.Message;
-                            await dialogServices.ShowMessage("Mensaje", mess);
+                            await dialogServices.ShowMessage("Mensaje", user.Message);
                             return;
                         }
                         else

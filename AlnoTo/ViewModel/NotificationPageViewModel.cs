@@ -193,8 +193,7 @@ namespace AlnoTo.ViewModel
         {
             try
             {
-                var resquestLocalStorage = await BlobCache.LocalMachine.GetObject<ObservableCollection<NotificationModel>>("NotificationListLocal");
-                ObservableCollection<NotificationModel> allElemtents = resquestLocalStorage;
+                var allElemtents = await BlobCache.LocalMachine.GetObject<ObservableCollection<NotificationModel>>("NotificationListLocal");
                 await BlobCache.LocalMachine.InsertObject("NotificationListLocal", allElemtents, DateTimeOffset.Now.AddMinutes(10));
 
                 foreach (var item in allElemtents)

@@ -50,7 +50,7 @@ namespace AlnoTo.ViewModel
             ShowNaviteBar = showNativeBar;
             // Exactly one of the two bars is shown: the caller's flag picks the native bar,
             // otherwise the page draws its own.
-            ShowOwnBar = showNativeBar ? false : true;
+            ShowOwnBar = !showNativeBar;
             // Fire-and-forget: the constructor returns before the request completes, so bound
             // fields stay null until the response arrives.
             LoandProfileSections();
@@ -65,7 +65,6 @@ namespace AlnoTo.ViewModel
         private async void LoandProfileSections()
         {
             IsBusy = true;
-            var cache = Akavache.BlobCache.LocalMachine; 
             var conecction = CrossConnectivity.Current;
 
             try

@@ -93,8 +93,6 @@ namespace AlnoTo.ViewModel
             ExpandedGroups = new ObservableCollection<QualificationFinalViewModel>();
             Groups = new ObservableCollection<QualificationFinalViewModel>();
 
-            var cashee = BlobCache.LocalMachine;
-
             var crossConnectivity = CrossConnectivity.Current;
 
 
@@ -159,7 +157,7 @@ namespace AlnoTo.ViewModel
         {
             // Each row's credits are rounded before summing, and rows with null credits are
             // skipped. For example, 3.4 and 2.6 become 3 + 3 = 6, not 6.0 rounded.
-            TotalCreditsTrimester = finalGradesStudent.Select(ffinalGradesStudent => new { ffinalGradesStudent, creditos = ffinalGradesStudent.CREDITOS }).Where(c => c.creditos != null).Sum(c => Math.Round((double)c.creditos)).ToString();
+            TotalCreditsTrimester = finalGradesStudent.Where(ffinalGradesStudent => ffinalGradesStudent.CREDITOS != null).Sum(ffinalGradesStudent => Math.Round((double)ffinalGradesStudent.CREDITOS)).ToString();
 
             // The term index and points are read from the first row only. The rows are expected to
             // repeat the same term values.
@@ -450,14 +448,12 @@ namespace AlnoTo.ViewModel
         /// completes. Repeated taps are held off by isInCall.
         /// </summary>
         public ICommand ShowComfirmPoppupCommand => showComfirmPoppupCommand ?? (showComfirmPoppupCommand = new Command<QualificationFinalExpandModel>(async (QualificationFinalExpandModel qualificationFinalExpandModel) => await ExecuteShowComfirmPoppupCommand(qualificationFinalExpandModel)));
-        async Task ExecuteShowComfirmPoppupCommand(QualificationFinalExpandModel s)
+        async Task ExecuteShowComfirmPoppupCommand(QualificationFinalExpandModel qualificationFinalForReview)
         {
-            var qualificationFinalForReview = s;
-
             // isInCall is a single flag for the whole view model, so a second tap on any subject
             // is dropped until the first call finishes. The lock is taken on the tapped row, so it
             // only serialises taps on that same row.
-            lock (s)
+            lock (qualificationFinalForReview)
             {
                 if (isInCall)
                 {
@@ -531,7 +527,7 @@ namespace AlnoTo.ViewModel
             {
                 // The finally block runs on every return path above, so the flag is always cleared
                 // and later taps work again.
-                lock (s)
+                lock (qualificationFinalForReview)
                 {
                     isInCall = false;
                 }

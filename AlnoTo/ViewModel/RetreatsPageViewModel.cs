@@ -317,7 +317,6 @@ namespace AlnoTo.ViewModel
         {
             IsBusy = true;
             IsRefreShin = true;
-            var b = BlobCache.LocalMachine;
             RetreatsData = new ObservableCollection<RetreatsDataModel>();
             RetreatsData.Clear();
 
