@@ -331,7 +331,7 @@ namespace AlnoTo.ViewModel
         /// </summary>
         void UpdateList(int index, BillingPageViewModel itm, bool exp)
         {
-            BillingPageViewModel itm2 = new BillingPageViewModel(
+            BillingPageViewModel expandedGroup = new BillingPageViewModel(
                                                             itm.SubjectName,
                                                             itm.ImageProfesor,
                                                             itm.BalanceAnterior,
@@ -342,17 +342,17 @@ namespace AlnoTo.ViewModel
             {
                 foreach (var items in Groups[index])
                 {
-                    itm2.Add(items);
+                    expandedGroup.Add(items);
                 }
                 ExpandedGroups.RemoveAt(index);
-                ExpandedGroups.Insert(index, itm2);
+                ExpandedGroups.Insert(index, expandedGroup);
 
 
             }
             else
             {
                 ExpandedGroups.RemoveAt(index);
-                ExpandedGroups.Insert(index, itm2);
+                ExpandedGroups.Insert(index, expandedGroup);
 
 
             }

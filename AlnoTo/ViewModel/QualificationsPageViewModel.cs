@@ -110,10 +110,10 @@ namespace AlnoTo.ViewModel
 
                 if (response.IsSuccess)
                 {
-                    var perfPro = (ObservableCollection<QualificationFinalModel>)response.Result;
-                    if (perfPro.Count > 0)
+                    var finalGrades = (ObservableCollection<QualificationFinalModel>)response.Result;
+                    if (finalGrades.Count > 0)
                     {
-                        LoandQualifications(perfPro);
+                        LoandQualifications(finalGrades);
                     }
                     else
                     {
@@ -648,10 +648,10 @@ namespace AlnoTo.ViewModel
                     // casing shows nothing.
                     if (response.Message.Equals("Failure") || response.Message.Equals("failure"))
                     {
-                        var resGAPi = response.Result as GenericResponseApi;
-                        if (resGAPi != null)
+                        var genericResponse = response.Result as GenericResponseApi;
+                        if (genericResponse != null)
                         {
-                            await dialogServices.ShowMessage("Mesanje", resGAPi.Message);
+                            await dialogServices.ShowMessage("Mesanje", genericResponse.Message);
                         }
 
                     }
@@ -661,10 +661,10 @@ namespace AlnoTo.ViewModel
             {
                 if (response.Message.Equals("Failure") || response.Message.Equals("failure"))
                 {
-                    var resGAPi = response.Result as GenericResponseApi;
-                    if (resGAPi != null)
+                    var genericResponse = response.Result as GenericResponseApi;
+                    if (genericResponse != null)
                     {
-                        await dialogServices.ShowMessage("Mesanje", resGAPi.Message);
+                        await dialogServices.ShowMessage("Mesanje", genericResponse.Message);
                     }
 
                 }

@@ -45,9 +45,9 @@ namespace AlnoTo.ViewModel
                 }
                 if (connection.IsConnected == true)
                 {
-                        Response repo = await apiServices.PostRetreat<WithdrawResponseApi>(codesForRetreats, arg ?? "", "api/Retiro/Retirar?" + "studentId=" + AppCommonData.StudenIdLoggin + "&machineName=" + machineName + "&ipAddress=" + ipAddress, "Bearer ", AppCommonData.TokenUserLoggin);
-                        var responsew = (WithdrawResponseApi)repo.Result;
-                        if (repo.IsSuccess == true)
+                        Response response = await apiServices.PostRetreat<WithdrawResponseApi>(codesForRetreats, arg ?? "", "api/Retiro/Retirar?" + "studentId=" + AppCommonData.StudenIdLoggin + "&machineName=" + machineName + "&ipAddress=" + ipAddress, "Bearer ", AppCommonData.TokenUserLoggin);
+                        var withdrawResponse = (WithdrawResponseApi)response.Result;
+                        if (response.IsSuccess == true)
                         {
                             UserDialogs.Instance.HideLoading();
                             await Application.Current.MainPage.Navigation.PushModalAsync(new RetreatsDonePage());
@@ -55,25 +55,25 @@ namespace AlnoTo.ViewModel
                         }
                         else
 
-                            if (repo.Message.Contains("Unauthorized") && responsew.Correquisitos == null)
+                            if (response.Message.Contains("Unauthorized") && withdrawResponse.Correquisitos == null)
                         {
                             UserDialogs.Instance.HideLoading();
                             await dialogServices.ShowMessage("Mensaje", "Contraseña incorrecta.");
 
                         }
                         else
-                        if (responsew.Message != "")
+                        if (withdrawResponse.Message != "")
                         {
                             UserDialogs.Instance.HideLoading();
-                            await dialogServices.ShowMessage("Mensaje", responsew.Message);
+                            await dialogServices.ShowMessage("Mensaje", withdrawResponse.Message);
 
                         }
                         else
 
-                    if (responsew.Correquisitos != null)
+                    if (withdrawResponse.Correquisitos != null)
                         {
                             string AllCorrequisitos = "Favor revisar los siguientes correquisitos:";
-                            foreach (var item in responsew.Correquisitos)
+                            foreach (var item in withdrawResponse.Correquisitos)
                             {
                                 AllCorrequisitos += "\n Para retirar " + item.Descripcion + " (" + item.Clave + "), debe también seleccionar " + item.DescripcionCO + " (" + item.ClaveCO + ")";
                             }
