@@ -62,21 +62,7 @@ namespace AlnoTo.ViewModel
         #region Getters_Setters
         public string SwapeDirection { get => swapeDirection; set => SetProperty(ref swapeDirection, value); }
         public bool ActivityIndicatorSubjects { get => activityIndicatorSubjects; set => SetProperty(ref activityIndicatorSubjects, value); }
-        public string StepperSelectText
-        {
-            get => stepperSelectText;
-            set
-            {
-                // Leaving "Domingo" stores the new value like any other day, so the label is
-                // always told and names the day whose classes are listed.
-                if (stepperSelectText == "Domingo")
-                {
-                    SetProperty(ref stepperSelectText, value);
-                }
-                else
-                    SetProperty(ref stepperSelectText, value);
-            }
-        }
+        public string StepperSelectText { get => stepperSelectText; set => SetProperty(ref stepperSelectText, value); }
         public Command OnManagedGestureSwape { get => onManagedGestureSwape ?? (onManagedGestureSwape = new Command(async () => await ExecuteOnManagedGestureSwape())); }
         public Command OnTappedRightCommand => onTappedRightCommand ?? (onTappedRightCommand = new Command(async () => await ExecuteOnTappedRightCommand()));
         public Command OnTappedLeftCommand => onTappedLeftCommand ?? (onTappedLeftCommand = new Command(async () => await ExecuteOnTappedLeftCommand()));
